@@ -7,6 +7,7 @@ namespace RenteVik.AllObjectMarkers
 {
     [BepInPlugin(PluginInfo.Guid, PluginInfo.Name, PluginInfo.Version)]
     [BepInProcess("Mistland.exe")]
+    [BepInProcess("RenteVik.exe")]
     public sealed class Plugin : BasePlugin
     {
         /// <summary>
@@ -38,6 +39,9 @@ namespace RenteVik.AllObjectMarkers
             // Must come before AddComponent, because the overlay reads every setting through
             // Instance.
             Instance = this;
+            // Auto-save is off so the binds below don't each rewrite the config file. The file is
+            // written once after binding, and again on unload.
+            Config.SaveOnConfigSet = false;
 
             MarkersEnabled = Config.Bind("General", "MarkersEnabled", true,
                 "Master switch for object markers.");
@@ -88,6 +92,7 @@ namespace RenteVik.AllObjectMarkers
                 "Open or close the settings panel");
             RefreshKey = Config.Bind("Input", "RefreshKey", KeyCode.F11,
                 "Immediately rescan loaded objects");
+            Config.Save();
 
             // The overlay lives until Unload destroys it. Its OnDestroy releases the game menu and
             // restores the cursor.
@@ -99,9 +104,10 @@ namespace RenteVik.AllObjectMarkers
 
         public override bool Unload()
         {
-            // Destroying the overlay runs its OnDestroy, which closes the settings panel and saves
-            // the config.
+            // Destroying the overlay runs its OnDestroy, which closes the settings panel. Auto-save
+            // is off, so the save below keeps values changed at runtime, such as hotkey toggles.
             if (_overlay != null) UnityEngine.Object.Destroy(_overlay);
+            Config.Save();
             return true;
         }
     }
