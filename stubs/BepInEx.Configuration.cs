@@ -14,7 +14,7 @@ namespace BepInEx.Configuration
         private readonly Dictionary<(string, string), string> _read = new();
         private readonly List<ConfigEntryBase> _entries = new();
 
-        public ConfigFile(string configPath, bool saveOnInit)
+        public ConfigFile(string configPath)
         {
             ConfigFilePath = configPath;
             var section = "";
@@ -28,7 +28,6 @@ namespace BepInEx.Configuration
                         _read[(section, line[..equals].Trim())] = line[(equals + 1)..].Trim();
                 }
             }
-            if (saveOnInit) Save();
         }
 
         public string ConfigFilePath { get; }

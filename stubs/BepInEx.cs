@@ -27,8 +27,7 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class BepInProcess : Attribute
     {
-        public BepInProcess(string ProcessName) => this.ProcessName = ProcessName;
-        public string ProcessName { get; }
+        public BepInProcess(string ProcessName) { }
     }
 }
 
@@ -56,7 +55,7 @@ namespace BepInEx.Unity.IL2CPP
         {
             var metadata = GetType().GetCustomAttribute<BepInPlugin>()!;
             Log = new ManualLogSource(metadata.Name);
-            Config = new ConfigFile(Path.Combine(AppContext.BaseDirectory, "BepInEx", "config", metadata.GUID + ".cfg"), false);
+            Config = new ConfigFile(Path.Combine(AppContext.BaseDirectory, "BepInEx", "config", metadata.GUID + ".cfg"));
         }
 
         public ManualLogSource Log { get; }

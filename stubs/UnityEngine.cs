@@ -204,7 +204,7 @@ namespace UnityEngine
     }
 
     public enum KeyCode { None, F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12 }
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public enum TextAnchor { UpperLeft, MiddleCenter }
     public enum FontStyle { Normal, Bold }
 }
