@@ -362,7 +362,7 @@ namespace RenteVik.AllObjectMarkers
             if (_player == null) return;
             var origin = _player.transform.position;
             // Compares squared distances to avoid a square root; Range 80 compares against 6400.
-            var maximum = P.Range.Value * P.Range.Value;
+            var rangeSquared = P.Range.Value * P.Range.Value;
 
             foreach (var target in _targets)
             {
@@ -370,10 +370,10 @@ namespace RenteVik.AllObjectMarkers
                 // The filter is applied here rather than in discovery, so edits take effect on the
                 // next range pass.
                 if (!MarkerMath.Matches(target.Name, P.Filter.Value)) continue;
-                var distance = (target.Transform.position - origin).sqrMagnitude;
-                if (distance > maximum) continue;
+                var distanceSquared = (target.Transform.position - origin).sqrMagnitude;
+                if (distanceSquared > rangeSquared) continue;
 
-                target.DistanceSquared = distance;
+                target.DistanceSquared = distanceSquared;
                 _nearby.Add(target);
             }
 
@@ -508,14 +508,14 @@ namespace RenteVik.AllObjectMarkers
                 {
                     // The label is at least 70 px wide and at most the screen width minus 8, then
                     // shifted to stay 4 px inside the screen.
-                    var maximumWidth = Math.Min(Screen.width - 8, Math.Max(70f,
+                    var labelWidth = Math.Min(Screen.width - 8, Math.Max(70f,
                         _label!.CalcSize(new GUIContent(text)).x + 10f));
-                    var x = Mathf.Clamp(projected.X - maximumWidth / 2f,
-                        4f, Screen.width - maximumWidth - 4f);
+                    var x = Mathf.Clamp(projected.X - labelWidth / 2f,
+                        4f, Screen.width - labelWidth - 4f);
                     // The label is FontSize+8 tall, and this clamp keeps it on screen.
                     var y = Mathf.Clamp(projected.Y + 5f,
                         4f, Screen.height - P.FontSize.Value - 12);
-                    var labelRect = new Rect(x, y, maximumWidth, P.FontSize.Value + 8);
+                    var labelRect = new Rect(x, y, labelWidth, P.FontSize.Value + 8);
                     Fill(labelRect, new Color(0.02f, 0.03f, 0.045f, 0.75f));
                     GUI.color = color;
                     GUI.Label(labelRect, text, _label);
