@@ -10,10 +10,10 @@ using Object = UnityEngine.Object;
 namespace RenteVik.AllObjectMarkers.Tests
 {
     /// <summary>
-    /// Each job through Plugin.Load and the frames that the example host plays. The stand-ins hold
-    /// static state, so every test starts from a new scene, config file and log.
+    /// Each feature through Plugin.Load and the frames that the example host plays. The stand-ins
+    /// hold static state, so every test starts from a new scene, config file and log.
     /// </summary>
-    public sealed class JobTests
+    public sealed class PluginTests
     {
         private static readonly string ConfigPath =
             Path.Combine(AppContext.BaseDirectory, "BepInEx", "config", PluginInfo.Guid + ".cfg");
@@ -21,7 +21,7 @@ namespace RenteVik.AllObjectMarkers.Tests
         private Plugin _plugin = null!;
         private MarkerOverlay _overlay = null!;
 
-        public JobTests()
+        public PluginTests()
         {
             foreach (var value in Object.FindObjectsOfType<Object>()) Object.Destroy(value);
             Prop.allProps = new();
